@@ -522,6 +522,7 @@ namespace jalneLia
                 this.LocalIpAddr = value.LocalIpAddr;
                 this.RemoteIpAddr = value.RemoteIpAddr;
                 this.RemotePort = value.RemotePort;
+                this.I2C_Address = value.I2C_Address;
 
                 m_LoadingValues = false;
             }

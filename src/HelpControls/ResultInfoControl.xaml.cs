@@ -54,8 +54,7 @@ namespace jalneLia.HelpControls
             // frequency id
             switch (_result.Frequency)
             {
-                // Unlike the protocol switch, an unlisted frequency leaves this label with
-                // whatever text it already had.
+                // As in the protocol switch, an unlisted frequency is shown as "Unknown".
                 case 125:
                     this.label_Frequency.Text = "LF (125 / 134 kHz)";
                     break;
@@ -66,6 +65,7 @@ namespace jalneLia.HelpControls
                     this.label_Frequency.Text = "UHF (868 / 915 MHz)";
                     break;
                 default:
+                    this.label_Frequency.Text = "Unknown";
                     break;
             }
 
