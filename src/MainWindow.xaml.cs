@@ -751,19 +751,23 @@ namespace jalneLia
 
         /// <summary>
         /// The text is read as hex bytes, most significant first, and must give at least four
-        /// bytes. For example, 00 00 01 2C gives 0x12C = 300. The setter writes the same byte order
-        /// back.
+        /// bytes. For example, 00 00 01 2C gives 0x12C = 300. Other text reads as 0, the value the
+        /// XAML puts in the box. The setter writes the same byte order back.
         /// </summary>
         uint LocalPCanAddr
         {
             get
             {
-                byte[] value = HEXString.ToByteArray(textBox_LocalPCanAddr.Text);
+                try
+                {
+                    byte[] value = HEXString.ToByteArray(textBox_LocalPCanAddr.Text);
 
-                return value[0] * 0x1000000u +
-                       value[1] * 0x10000u +
-                       value[2] * 0x100u +
-                       value[3];
+                    return value[0] * 0x1000000u +
+                           value[1] * 0x10000u +
+                           value[2] * 0x100u +
+                           value[3];
+                }
+                catch { return 0; }
             }
             set
             {
@@ -783,12 +787,16 @@ namespace jalneLia
         {
             get
             {
-                byte[] value = HEXString.ToByteArray(textBox_RemotePCanAddr.Text);
+                try
+                {
+                    byte[] value = HEXString.ToByteArray(textBox_RemotePCanAddr.Text);
 
-                return value[0] * 0x1000000u +
-                       value[1] * 0x10000u +
-                       value[2] * 0x100u +
-                       value[3];
+                    return value[0] * 0x1000000u +
+                           value[1] * 0x10000u +
+                           value[2] * 0x100u +
+                           value[3];
+                }
+                catch { return 0; }
             }
             set
             {
@@ -912,16 +920,25 @@ namespace jalneLia
             // over the serial port.
             if (this.radioButton_PortType_Udp.IsChecked.Value || this.radioButton_PortType_Tcp.IsChecked.Value)
             {
-                if (this.radioButton_PortType_Udp.IsChecked.Value)
+                try
                 {
-                    m_ReaderChecker.StartCheckingUDP(ProtocolType, InterfaceType,
-                        new IPEndPoint(IPAddress.Parse(LocalIpAddr), LocalPort), new IPEndPoint(IPAddress.Parse(RemoteIpAddr),
-                        RemotePort), RemotePCanAddr);
+                    if (this.radioButton_PortType_Udp.IsChecked.Value)
+                    {
+                        m_ReaderChecker.StartCheckingUDP(ProtocolType, InterfaceType,
+                            new IPEndPoint(IPAddress.Parse(LocalIpAddr), LocalPort), new IPEndPoint(IPAddress.Parse(RemoteIpAddr),
+                            RemotePort), RemotePCanAddr);
+                    }
+                    if (this.radioButton_PortType_Tcp.IsChecked.Value)
+                    {
+                        m_ReaderChecker.StartCheckingTCP(ProtocolType, InterfaceType,
+                            LocalIpAddr, new IPEndPoint(IPAddress.Parse(RemoteIpAddr), RemotePort), RemotePCanAddr);
+                    }
                 }
-                if (this.radioButton_PortType_Tcp.IsChecked.Value)
+                catch (FormatException)
                 {
-                    m_ReaderChecker.StartCheckingTCP(ProtocolType, InterfaceType,
-                        LocalIpAddr, new IPEndPoint(IPAddress.Parse(RemoteIpAddr), RemotePort), RemotePCanAddr);
+                    // An empty or malformed IP address starts no check and shows no overlay.
+                    MessageBox.Show(this, "Invalid IP address");
+                    return;
                 }
             }
             else if (this.checkBox_PortType_PCan.IsChecked.Value)
@@ -949,7 +966,7 @@ namespace jalneLia
             }
             else if (this.radioButton_PortType_i2c.IsChecked.Value)
             {
-                var _i2cadr = HEXString.ToByte(this.textBox_i2cAdress.Text);
+                var _i2cadr = this.I2C_Address;
                 m_ReaderChecker.StartCheckingI2C(ProtocolType,
                                                  InterfaceType,
                                                  _i2cadr);
@@ -1494,6 +1511,8 @@ namespace jalneLia
                 {
                     GetLatestVersionOnline();
                 });
+                // A pending request does not keep the process alive after the window closes.
+                thread.IsBackground = true;
                 thread.Start();
             }
             catch { }
