@@ -330,7 +330,6 @@ namespace jalneLia
                             }
 
                             IsPCanReader = false;
-                            IsPCanReader = false;
                             m_LoadedProfile = null;
                             CurrentProfileStatus = ProfileStatus.NONE;
                         }// IsAutoDetectPressed
@@ -966,10 +965,9 @@ namespace jalneLia
             }
             else if (this.radioButton_PortType_i2c.IsChecked.Value)
             {
-                var _i2cadr = this.I2C_Address;
                 m_ReaderChecker.StartCheckingI2C(ProtocolType,
                                                  InterfaceType,
-                                                 _i2cadr);
+                                                 this.I2C_Address);
             }
             else
             {
