@@ -607,7 +607,7 @@ namespace jalneLia
             get
             {
                 short value = 0;
-                if (Int16.TryParse(this.comboBox_PortNumber.Text.ToString(), out value)) return value; else return 1;
+                if (Int16.TryParse(this.comboBox_PortNumber.Text, out value)) return value; else return 1;
             }
             set
             {
@@ -838,7 +838,7 @@ namespace jalneLia
             get
             {
                 int val = 65535;
-                if (Int32.TryParse(this.textBox_LocalPort.Text.ToString(), out val)) return val; else return 65535;
+                if (Int32.TryParse(this.textBox_LocalPort.Text, out val)) return val; else return 65535;
             }
             set
             {
@@ -857,7 +857,7 @@ namespace jalneLia
             get
             {
                 int val = 65535;
-                if (Int32.TryParse(this.textBox_RemotePort.Text.ToString(), out val)) return val; else return 65535;
+                if (Int32.TryParse(this.textBox_RemotePort.Text, out val)) return val; else return 65535;
             }
             set
             {
@@ -1558,12 +1558,12 @@ namespace jalneLia
                     m_LatestOnlineVersion_ReleaseNotes = fileString.Substring(fileString.IndexOf('\n'));
                 }
 
-                Match m_VersionApp = Regex.Match(APP_VERSION, @"([0-9]+).([0-9]+).([0-9]+)");
-                Match m_VersionOnline = Regex.Match(m_LatestOnlineVersion, @"([0-9]+).([0-9]+).([0-9]+)");
-                if (m_VersionApp.Success && m_VersionOnline.Success)
+                Match versionApp = Regex.Match(APP_VERSION, @"([0-9]+).([0-9]+).([0-9]+)");
+                Match versionOnline = Regex.Match(m_LatestOnlineVersion, @"([0-9]+).([0-9]+).([0-9]+)");
+                if (versionApp.Success && versionOnline.Success)
                 {
-                    string appVersion = (Regex.Match(APP_VERSION, @"([0-9]+).([0-9]+).([0-9]+)")).Value;
-                    string onlineVersion = (Regex.Match(m_LatestOnlineVersion, @"([0-9]+).([0-9]+).([0-9]+)")).Value;
+                    string appVersion = versionApp.Value;
+                    string onlineVersion = versionOnline.Value;
 
                     string[] temp_app = appVersion.Split(new char[] { '.' });
                     string[] temp_online = onlineVersion.Split(new char[] { '.' });
